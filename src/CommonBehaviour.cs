@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Base for scene scripts; it finds shared objects by type on first use and caches them.
 /// </summary>
-public class CommonBehaviour : MonoBehaviour {
+public abstract class CommonBehaviour : MonoBehaviour {
     private ScreenManager _screenManager;
     private GameData _gd;
     private BBook _book;

@@ -112,7 +112,7 @@ public class ScreenManager : MonoBehaviour
         {
             case AppScreen.Book:
                 Book.gameObject.SetActive(true);
-                Book.UpdatePage(immediately: true);
+                Book.UpdatePage(force: true);
                 break;
             case AppScreen.BookContents:
                 currentScreenGo = Instantiate(BookContentScreen);

@@ -1,0 +1,8 @@
+public enum AppScreen {
+    None,
+    Book,
+    BookContents,
+    ImageViewer,
+    Settings,
+    Shop
+}

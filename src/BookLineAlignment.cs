@@ -1,0 +1,6 @@
+public enum BookLineAlignment {
+    Left,
+    Right,
+    Center,
+    Justified
+}

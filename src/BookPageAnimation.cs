@@ -1,0 +1,5 @@
+public enum BookPageAnimation {
+    None,
+    ToLeft,
+    ToRight
+}

@@ -1,0 +1,5 @@
+public enum SettingsFontSize {
+    Normal,
+    Large,
+    Small
+}
