@@ -167,7 +167,8 @@ public class BookData : IBookData
                     // Any element, even inline, resets the prefix, so a dialogue dash is added
                     // only to text directly following a dialogue tag.
                     headerStart = (dialogTags.Contains(tagName)) ? DIALOG_START : string.Empty;
-                    // Block elements trim the first text inside them; inline ones do not.
+                    // Block elements trim the leading space of the first text inside them; inline
+                    // ones do not.
                     trimStack.Push( blockTags.Contains( tagName ) );
                     switch ( tagName )
                     {
@@ -220,7 +221,7 @@ public class BookData : IBookData
                     imageText = cleanText(reader.Value, headerStart);
                     if (trimStack.Peek())
                     {
-                        imageText = imageText.Trim();
+                        imageText = imageText.TrimStart();
                         // After the first text of a block, later text keeps its leading spaces so
                         // inline runs stay spaced.
                         trimStack.Pop();

@@ -447,7 +447,7 @@ public class BookLiner: IBookLiner
 
     /// <summary>
     /// The line takes the taller of its current height and the new format's height when it already
-    /// has text; otherwise it takes the new format's height.
+    /// has text or an image; otherwise it takes the new format's height.
     /// </summary>
     void ChangeFormat() {
         if (book.formatMarks.ContainsKey(currentCharPos)) {
@@ -456,7 +456,7 @@ public class BookLiner: IBookLiner
             dashSize = fc.Measure(fontSize, '-', fmt.size, fmt.style);
             spaceSize = fc.Measure(fontSize, ' ', fmt.size, fmt.style);
             fmtLineHeight = fc.GetLineHeight(fc.GetFontSize(fmt.size, fontSize));
-            if (unit.pixelSize > 0) {
+            if (unit.pixelSize > 0 || currentLine.imageHeight > 0) {
                 currentLine.height = Mathf.Max(currentLine.height, fmtLineHeight);
             }
             else {

@@ -56,7 +56,7 @@ public class PageRenderer
 
         LineOfText line = page.lines [i];
         int xo = 0;
-        int spaceSize = bookData.fc.Measure(bookData.fc.overridedFontSize(fmt, sfs), ' ', fmt.size, FontStyle.Normal);
+        int spaceSize = bookData.fc.Measure(bookData.fc.overridedFontSize(fmt, sfs), ' ', fmt.size, fmt.style);
 	        
         List<LineUnit> lineUnits = new List<LineUnit>();
 
@@ -98,24 +98,25 @@ public class PageRenderer
                 xo += 5 * bookData.fc.Measure(sfs, ' ', BookFontSize.Normal, FontStyle.Normal);
             }
             else if(thisChar == 7) {
-                // The text collected before the mark is emitted with the new format; it is not
-                // measured with the old one.
-                fmt = bookData.formatMarks[charGlobalPos];
-
-
+                // The text collected before the mark is emitted and measured in its own format,
+                // then the format and its space width change, as in BookLiner.ChangeFormat.
                 if (sb.Length > 0) {
                     lineUnits.Add(new LineUnit(wordIndex, xo, fmt, sb.ToString()));
                     xo += bookData.fc.Measure(bookData.fc.overridedFontSize(fmt, sfs), sb.ToString(), fmt.size, fmt.style);
                     sb.Length = 0;
                 }
+                fmt = bookData.formatMarks[charGlobalPos];
+                spaceSize = bookData.fc.Measure(bookData.fc.overridedFontSize(fmt, sfs), ' ', fmt.size, fmt.style);
             }
             else if (thisChar == ' ') {
                 if (sb.Length > 0) {
                     lineUnits.Add(new LineUnit(wordIndex, xo, fmt, sb.ToString()));
-                    xo += (bookData.fc.Measure(bookData.fc.overridedFontSize(fmt, sfs), sb.ToString(), fmt.size, fmt.style) + spaceSize);
+                    xo += bookData.fc.Measure(bookData.fc.overridedFontSize(fmt, sfs), sb.ToString(), fmt.size, fmt.style);
                     sb.Length = 0;
-                    wordIndex++;
                 }
+                // Every space advances the pen and counts as a word gap, as BookLiner charges it.
+                xo += spaceSize;
+                wordIndex++;
             }
             else if (thisChar >= 0x4E00)
             {
