@@ -220,5 +220,8 @@ public class Settings
         }
     }
 
-    public SystemLanguage Language;
+    /// <summary>
+    /// Unknown until chosen, so the first launch takes the system language.
+    /// </summary>
+    public SystemLanguage Language = SystemLanguage.Unknown;
 }

@@ -9,7 +9,7 @@ using System.Reflection;
 
 namespace UnityEngine {
     public class Object {
-        public string name { get; set; }
+        public virtual string name { get; set; }
         internal bool destroyed;
 
         static bool Dead(Object o) => ReferenceEquals(o, null) || o.destroyed;
@@ -74,6 +74,8 @@ namespace UnityEngine {
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 
+        public T[] GetComponents<T>() => components.OfType<T>().ToArray();
+
         public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
 
         public T[] GetComponentsInChildren<T>() {
@@ -92,6 +94,7 @@ namespace UnityEngine {
     public class Component : Object {
         public GameObject gameObject { get; internal set; }
         internal bool awoken, started;
+        public override string name { get => gameObject.name; set => gameObject.name = value; }
         public Transform transform => gameObject.transform;
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();

@@ -91,7 +91,8 @@ namespace UnityEngine {
 
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 
-    public enum SystemLanguage { Chinese, English, Russian, ChineseSimplified, ChineseTraditional, Unknown }
+    // Afrikaans is Unity's first value, so a new field holds it, as in Unity.
+    public enum SystemLanguage { Afrikaans, Chinese, English, Russian, ChineseSimplified, ChineseTraditional, Unknown }
 
     public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
 

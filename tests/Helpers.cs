@@ -1,31 +1,12 @@
 using System;
+using System.Globalization;
 using System.IO;
-using System.Reflection;
+using System.Linq;
 using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 static class Helpers {
-    /// <summary>Fills a serialized field, as a scene file would.</summary>
-    public static T Set<T>(this T target, string field, object value) {
-        for (var t = target.GetType(); t != null; t = t.BaseType) {
-            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (f != null) {
-                f.SetValue(target, value);
-                return target;
-            }
-        }
-        throw new ArgumentException(field);
-    }
-
-    public static T Get<T>(this object target, string field) {
-        for (var t = target.GetType(); t != null; t = t.BaseType) {
-            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (f != null) return (T)f.GetValue(target);
-        }
-        throw new ArgumentException(field);
-    }
-
     /// <summary>A fresh engine and an empty data folder.</summary>
     public static string NewEngine() {
         Engine.Reset();
@@ -40,5 +21,20 @@ static class Helpers {
         go.SetActive(false);
         foreach (var t in types) go.AddComponent(t);
         return go;
+    }
+
+    /// <summary>Starts the player on a phone set to a language; returns the splash's printout.</summary>
+    public static string Launch(string culture, string data = null) {
+        CultureInfo.CurrentUICulture = new CultureInfo(culture);
+        return Program.Boot(data ?? NewEngine());
+    }
+
+    public static GameData Game => UnityEngine.Object.FindObjectOfType<GameData>();
+
+    public static int PageNum => Game.Settings.BookState.items.Single().currentPageNum;
+
+    /// <summary>The printed text lines of the pages on screen.</summary>
+    public static string[] PageLines(string screen) {
+        return screen.Split('\n').Where(l => l.StartsWith("  ") && !l.StartsWith("  [") && !l.StartsWith("  text")).Select(l => l.Substring(l.IndexOf(' ', 2) + 1).TrimEnd('\r')).ToArray();
     }
 }
