@@ -46,17 +46,26 @@ public static class Program {
         Engine.Frame();
         Engine.Frame();
         var splash = Screen();
-        for (int i = 0; i < 100000 && UnityEngine.Object.FindObjectOfType<ScreenManager>() == null; i++) Engine.Frame();
+        while (!Engine.Quitting && UnityEngine.Object.FindObjectOfType<ScreenManager>() == null) Frame();
         Run(1);
         return splash;
     }
 
     static void Run(int frames) {
         for (int i = 0; i < frames && !Engine.Quitting; i++) {
-            Engine.Frame();
+            Frame();
             Input.touches = new Touch[0];
             Input.keysDown.Clear();
         }
+    }
+
+    /// <summary>
+    /// One frame; while the boot scene lays the book out on its worker thread, a frame takes its
+    /// real 1/30 s, as on a phone.
+    /// </summary>
+    static void Frame() {
+        if (UnityEngine.Object.FindObjectOfType<Loader>() != null) System.Threading.Thread.Sleep(1000 / FramesPerSecond);
+        Engine.Frame();
     }
 
     static Touch Touch(Vector2 p, TouchPhase phase, int taps = 1, Vector2 delta = default(Vector2)) {
@@ -140,15 +149,20 @@ public static class Program {
         sb.AppendLine($"screen {UnityEngine.Screen.width}x{UnityEngine.Screen.height}");
         // Pages left to right, then the rest in drawing order.
         foreach (var page in UnityEngine.Object.FindObjectsOfType<BPage>().OrderBy(p => p.transform.position.x)) PrintPage(sb, page);
+        // The menu's panels are off screen while its animator shows neither.
+        var menu = UnityEngine.Object.FindObjectOfType<BookMenuController>();
+        bool menuHidden = menu != null && !menu.MenuVisible && !menu.TopPanelVisible;
         foreach (var go in Engine.AllActive()) {
+            if (menuHidden && go.GetComponentInParent<BookMenuController>() != null) continue;
             foreach (var a in go.GetComponents<Animator>().Where(a => a.bools.Any(b => b.Value))) {
                 sb.AppendLine($"animator {go.name}: {string.Join(" ", a.bools.Where(b => b.Value).Select(b => b.Key))}");
             }
-            foreach (var t in go.GetComponents<Text>().Where(t => t.text.Length > 0)) sb.AppendLine($"text {go.name}: {t.text}{Colour(t.color)}");
+            foreach (var t in go.GetComponents<Text>().Where(t => !string.IsNullOrEmpty(t.text))) sb.AppendLine($"text {go.name}: {t.text}{Colour(t.color)}");
             foreach (var i in go.GetComponents<Image>()) {
                 if (i.GetComponent<BBookImage>() != null || (i.sprite == null && Colour(i.color) == "")) continue;
                 var fill = i.fillAmount < 1 ? $" fill {i.fillAmount:0.00}" : "";
-                sb.AppendLine($"image {go.name}: {i.sprite?.name}{fill}{Colour(i.color)}");
+                var scale = go.transform.localScale.x != 1 ? $" scale {go.transform.localScale.x:0.##}" : "";
+                sb.AppendLine($"image {go.name}: {i.sprite?.name}{fill}{scale}{Colour(i.color)}");
             }
         }
         return sb.ToString();

@@ -16,7 +16,7 @@ public class StartTests {
 
         Assert.Contains("splash-ru", Helpers.Launch("ru-RU"));
         Assert.Equal("*Смотритель Северного маяка*", Helpers.PageLines(Program.Screen())[0]);
-        Assert.Contains("text ContentsLabel: Содержание", Program.Screen());
+        Assert.Contains("text ContentsLabel: Содержание", Program.Command("tap 540 960"));
 
         Assert.Contains("splash-cn", Helpers.Launch("zh-CN"));
         Assert.Equal("*北方灯塔的守护人*", Helpers.PageLines(Program.Screen())[0]);
