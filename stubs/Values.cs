@@ -23,7 +23,6 @@ namespace UnityEngine {
         public override int GetHashCode() => x.GetHashCode() ^ y.GetHashCode();
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
         public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-        public override string ToString() => $"({x}, {y})";
     }
 
     public struct Vector3 {
@@ -94,13 +93,13 @@ namespace UnityEngine {
     // Afrikaans is Unity's first value, so a new field holds it, as in Unity.
     public enum SystemLanguage { Afrikaans, Chinese, English, Russian, ChineseSimplified, ChineseTraditional, Unknown }
 
-    public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
+    public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight }
 
     public enum ScreenOrientation { Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight }
 
-    public enum KeyCode { None, Escape }
+    public enum KeyCode { Escape }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Stationary, Ended }
 
     public struct Touch {
         public Vector2 position;

@@ -6,38 +6,15 @@ using System.Xml;
 using UnityEngine;
 
 /// <summary>
-/// Lays a book out as Loader.CalculateTask does: its text fed to a FontConfig as scene 0's asset
-/// holds it, then BookData, BookPager&lt;BookLiner&gt; and a PageProvider.
+/// Lays a book out as Loader.CalculateTask does: its text fed to scene 0's FontConfig, then
+/// BookData, BookPager&lt;BookLiner&gt; and a PageProvider.
 /// </summary>
 static class Book {
     public const int PortraitWidth = 908, PortraitHeight = 1748, LandscapeWidth = 788, LandscapeHeight = 908;
 
-    public static FontConfig Fonts() {
+    public static BookData Parse(string xml) {
         Screen.dpi = 326;
-        var fc = ScriptableObject.CreateInstance<FontConfig>();
-        fc.fontSizeConfig = new[] {
-            new FontSizeConfig { name = BookFontSize.Normal, size = 14 },
-            new FontSizeConfig { name = BookFontSize.Small, size = 11 },
-            new FontSizeConfig { name = BookFontSize.H1, size = 24 },
-            new FontSizeConfig { name = BookFontSize.H2, size = 20 },
-            new FontSizeConfig { name = BookFontSize.H3, size = 17 },
-        };
-        fc.regular = new Font("regular");
-        fc.italic = new Font("italic");
-        fc.bold = new Font("bold");
-        fc.boldItalic = new Font("boldItalic");
-        return fc;
-    }
-
-    public static Dictionary<string, ImageConfigItem> Images() {
-        return new Dictionary<string, ImageConfigItem> {
-            { "map", new ImageConfigItem { source = "map", aspect = 1.5F, magnifier = true, ratio = 0.8F } },
-            { "tree", new ImageConfigItem { source = "tree", aspect = 1F, magnifier = false, ratio = 0.5F } },
-        };
-    }
-
-    public static BookData Parse(string xml, FontConfig fc = null) {
-        fc = fc ?? Fonts();
+        var fc = Scenes.Fonts();
         var bytes = Encoding.UTF8.GetBytes(xml);
         var reader = new XmlTextReader(new MemoryStream(bytes));
         while (reader.Read()) {
@@ -47,7 +24,7 @@ static class Book {
         }
         foreach (var c in "—– -\u00A0") fc.FeedChar(c);
         fc.Initialize();
-        return new BookData(fc, Images(), new XmlTextReader(new MemoryStream(bytes)), "hash", "English");
+        return new BookData(fc, Scenes.Images().items, new XmlTextReader(new MemoryStream(bytes)), "hash", "English");
     }
 
     /// <summary>Parses and lays out the portrait and landscape pages at one size.</summary>
