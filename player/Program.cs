@@ -73,14 +73,14 @@ public static class Program {
     }
 
     /// <summary>A press and release, as a finger and as pointer events, one frame each.</summary>
-    static void Press(Vector2 down, Vector2 up, int taps = 1) {
-        Input.touches = new[] { Touch(down, TouchPhase.Began, taps) };
+    static void Press(Vector2 down, Vector2 up) {
+        Input.touches = new[] { Touch(down, TouchPhase.Began) };
         Engine.Pointer(down, true);
         Run(1);
-        Input.touches = new[] { Touch(up, down == up ? TouchPhase.Ended : TouchPhase.Moved, taps, up - down) };
+        Input.touches = new[] { Touch(up, down == up ? TouchPhase.Ended : TouchPhase.Moved, 1, up - down) };
         if (down != up) {
             Run(1);
-            Input.touches = new[] { Touch(up, TouchPhase.Ended, taps) };
+            Input.touches = new[] { Touch(up, TouchPhase.Ended) };
         }
         Engine.Pointer(up, false);
         Run(1);
