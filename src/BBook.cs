@@ -94,7 +94,7 @@ public class BBook : CommonBehaviourWithEvents {
                 RectTransform rtBackground;
                 rtBackground = (RectTransform)leftPage.background.transform;
                 rtBackground.anchorMax = new Vector2(1.50F, rtBackground.anchorMax.y);
-                rtBackground.offsetMin = Vector2.zero;
+                rtBackground.offsetMax = Vector2.zero;
             }
             leftPage.Destroy(anim);
         }

@@ -170,9 +170,8 @@ public class BImageViewer : CommonBehaviour
             // Find the difference in the distances between each frame.
             float deltaMagnitudeDiff = touchDeltaMag - prevTouchDeltaMag;
 
-            // Relative change in finger distance; if the previous distance is 0 this is infinite
-            // or NaN.
-            float temp = (deltaMagnitudeDiff / prevTouchDeltaMag);
+            // Relative change in finger distance; none while the previous distance is 0.
+            float temp = prevTouchDeltaMag > 0 ? (deltaMagnitudeDiff / prevTouchDeltaMag) : 0;
 
             Scale(temp);
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Xml;
@@ -161,7 +162,7 @@ public class BookData : IBookData
                             breakLine = blockTags.Contains( tagName ),
                             indentLine = indentTags.Contains( tagName ),
                             name = tagName,
-                            marginTop = float.TryParse(reader.GetAttribute("marginTop"), out attrMarginTop) ? attrMarginTop : -1,
+                            marginTop = float.TryParse(reader.GetAttribute("marginTop"), NumberStyles.Float, CultureInfo.InvariantCulture, out attrMarginTop) ? attrMarginTop : -1,
                         });
                     }
                     // Any element, even inline, resets the prefix, so a dialogue dash is added
@@ -182,6 +183,11 @@ public class BookData : IBookData
                     }
                     CheckBlockFormat();
                     AddTopMargin( tagName ); 
+                    // A self-closing element has no end node, so it is closed here.
+                    if (reader.IsEmptyElement)
+                    {
+                        goto case XmlNodeType.EndElement;
+                    }
                     break;
                 case XmlNodeType.EndElement:
                     // A captioned image is added from the Text branch; this handles img with no
@@ -389,11 +395,12 @@ public class BookData : IBookData
                 sb.Append(ch);
             }
         }
-        // Order matters: spacing before punctuation is moved after it, then doubled spaces made by
-        // that are merged, then the space after a dialogue dash is removed.
+        // Order matters: spacing before punctuation is moved after it, an ellipsis whole, then
+        // doubled spaces made by that are merged, then the space after a dialogue dash is removed.
         string str = sb.ToString()
             .Replace(" - ", NBSP_NDASH_SP)
             .Replace(" ,", ", ")
+            .Replace(" ...", "... ")
             .Replace(" .", ". ")
             .Replace("  ", " ")
             .Replace(DIALOG_START_AND_SPACE, DIALOG_START);

@@ -292,10 +292,13 @@ public class BookLiner: IBookLiner
         // выгружаем неоформленный юнит, если он есть
         if (unit.pixelSize > 0)
         {
+            var pos = currentCharPos;
             foreach (var l in ProcessSpace(false))
             {
                 yield return l;
             }
+            // A word moved to a new line is read again from its start, this character with it.
+            if (currentCharPos != pos) yield break;
         }
             
         // расчитываем размер текущего символа
@@ -310,27 +313,25 @@ public class BookLiner: IBookLiner
         //если строка заполнилась и в начале новой не должно быть текущего символа, мы переносим текущий символ на конец старой          
         else if (chineseNotPermittedAtLineStart.Contains(currentChar))
         {
-            // Steps back so that the new line begins at the current character; it is cropped onto
-            // the old line by the increment in the main loop.
-            currentCharPos--;
+            // The character stays at the end of the old line, and the new line begins after it.
             // и, если конец старой не разрешен, переносим предыдущий символ в начало новой (нет проверки на невозможность переноса нескольких символов подряд, но мы считаем, что такое невозможно)
             if (currentLine.start > currentCharPos + 1 && chineseNotPermittedAtLineEnd.Contains(book.text[currentCharPos]))
             {
                 currentCharPos -= 1;
             }
             // выгружаем текущую строку                
-            currentLine.CropLength(currentCharPos);
+            currentLine.CropLength(currentCharPos + 1);
             yield return currentLine;
-            // начинаем новую строку с того символа, что не влезал в старую
+            // начинаем новую строку со следующего символа
             ResetLine();
-            currentLine = new LineOfText(currentCharPos, fmtLineHeight, false, book.text.Length);
+            currentLine = new LineOfText(currentCharPos + 1, fmtLineHeight, false, book.text.Length);
 
         }
         // если строка заполнилась и в конце старой остался символ, который не разрешается иметь в конце
         else
         {
             //то переносим его на начало новой строки
-            if (currentLine.start > currentCharPos + 1 && chineseNotPermittedAtLineEnd.Contains(book.text[currentCharPos]))
+            if (currentLine.start < currentCharPos - 1 && chineseNotPermittedAtLineEnd.Contains(book.text[currentCharPos - 1]))
             {
                 currentCharPos -= 1;
             }
@@ -447,7 +448,7 @@ public class BookLiner: IBookLiner
 
     /// <summary>
     /// The line takes the taller of its current height and the new format's height when it already
-    /// has text or an image; otherwise it takes the new format's height.
+    /// has a word, a character or an image; otherwise it takes the new format's height.
     /// </summary>
     void ChangeFormat() {
         if (book.formatMarks.ContainsKey(currentCharPos)) {
@@ -456,7 +457,7 @@ public class BookLiner: IBookLiner
             dashSize = fc.Measure(fontSize, '-', fmt.size, fmt.style);
             spaceSize = fc.Measure(fontSize, ' ', fmt.size, fmt.style);
             fmtLineHeight = fc.GetLineHeight(fc.GetFontSize(fmt.size, fontSize));
-            if (unit.pixelSize > 0 || currentLine.imageHeight > 0) {
+            if (unit.pixelSize > 0 || !currentLine.empty) {
                 currentLine.height = Mathf.Max(currentLine.height, fmtLineHeight);
             }
             else {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -13,9 +14,9 @@ public class GrandCentralDispatch : MonoBehaviour
 {
     /// <summary>
     /// Static, so the queue outlives any instance; actions enqueued before an instance starts wait
-    /// until one does.
+    /// until one does. Worker threads enqueue while the main thread dequeues.
     /// </summary>
-    private static Queue<GrandCentralDispatchAction> _queue = new Queue<GrandCentralDispatchAction>();
+    private static ConcurrentQueue<GrandCentralDispatchAction> _queue = new ConcurrentQueue<GrandCentralDispatchAction>();
 
     private static GrandCentralDispatch _instance = null;
 
@@ -51,9 +52,8 @@ public class GrandCentralDispatch : MonoBehaviour
         while (true)
         {
             // At most one action runs per frame.
-            if (_queue.Count > 0 && _currentTask == null)
+            if (_currentTask == null && _queue.TryDequeue(out _currentTask))
             {
-                _currentTask = _queue.Dequeue();
                 try
                 {
                     _currentTask();

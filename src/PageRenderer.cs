@@ -18,7 +18,7 @@ public class PageRenderer
 
     /// <summary>
     /// Draws every line of the page in order, then hands the filled and free heights to the
-    /// renderer for vertical alignment.
+    /// renderer for vertical alignment. A page that is not laid out yet draws nothing.
     /// </summary>
     public void Render(SettingsFontSize sfs, bool isPortrait, IBookPageRenderer renderer, int pageNum)
     {
@@ -26,6 +26,7 @@ public class PageRenderer
         if (!bookData.PagesProvider.TryGetPageIfReady(sfs, isPortrait, pageNum, out page))
         {
             UnityEngine.Debug.LogFormat("cant get page");
+            return;
         }
                         
         // The format in effect at the page start carries across lines, because marks inside each
@@ -150,7 +151,7 @@ public class PageRenderer
         }
 
         foreach (LineUnit u in lineUnits) {
-            var fs = bookData.fc.GetFontSize(fmt.size, bookData.fc.overridedFontSize(u.fmt, sfs));
+            var fs = bookData.fc.GetFontSize(u.fmt.size, bookData.fc.overridedFontSize(u.fmt, sfs));
             renderer.RenderText(u.txt, u.fmt.style, fs, u.offset, offsetY);
         }
     }

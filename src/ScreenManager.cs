@@ -100,13 +100,18 @@ public class ScreenManager : MonoBehaviour
 
     /// <summary>
     /// The same screen is not pushed twice, which lets GoToPrevScreen re-enter the screen now on
-    /// top without growing the stack.
+    /// top without growing the stack. A screen shown before is destroyed, and going back makes it
+    /// anew.
     /// </summary>
     public void ChangeScreen(AppScreen screen)
     {
 	    if (screen != currentScreen)
 	    {
 		    screensStack.Push(screen);
+	    }
+	    if (currentScreenGo != null)
+	    {
+		    Destroy(currentScreenGo);
 	    }
         switch (screen)
         {

@@ -115,7 +115,11 @@ public class Settings
 			    Debug.LogErrorFormat("Settings file read exception, {0}", e);
 		    }
 		var result = new Settings();
-	    result.Save();
+	    // Defaults are written only where no settings file exists, so the user's file is kept.
+	    if (!File.Exists(FilePath))
+	    {
+		    result.Save();
+	    }
 	    return result;
     }
 

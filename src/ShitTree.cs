@@ -16,7 +16,7 @@ class ShitTree {
     }
 
     /// <summary>
-    /// Every created node is appended to allChars and allNodes, so these grow on each Rebuild.
+    /// Every created node is appended to allChars and allNodes; Rebuild starts them anew.
     /// </summary>
     Node CreateNode(char c) {
         Node node = new Node(c);
@@ -27,15 +27,16 @@ class ShitTree {
     }
 
     public void Rebuild() {
-        // Lazy query over allNodes; it is evaluated while Add appends to the same list, so
-        // enumeration order depends on that.
-        var sortedNodes = allNodes.OrderByDescending(x => x.count);
+        // Taken once, so the nodes that Add creates below replace the old ones.
+        var sortedNodes = allNodes.OrderByDescending(x => x.count).ToList();
 
         // Dropping the root and reinserting in descending count order puts the most frequent
         // characters highest.
         root = null;
+        allNodes.Clear();
         foreach (var node in sortedNodes) {
             this.Add(node.ch);
+            Search(node.ch).count = node.count;
         }
 
         var chars = sortedNodes.Select(x => x.ch).ToArray();
@@ -68,6 +69,7 @@ class ShitTree {
                     } else {
                         if (n.right == null) {
                             n.right = CreateNode(c);
+                            break;
                         }
                         n = n.right;
                     }

@@ -29,6 +29,10 @@ public class LayoutTests {
         Assert.All(pages, p => Assert.True(p.lines.Sum(l => l.height) <= Book.PortraitHeight));
         // Landscape pages are smaller, so there are more of them.
         Assert.True(Book.Pages(book, false).Count > pages.Count);
+
+        // A smaller format after a space leaves a heading line its height.
+        var heading = Book.Layout("<book name=\"B\"><h2>Road <b>north</b></h2></book>");
+        Assert.Equal(heading.fc.GetLineHeight(heading.fc.GetFontSize(BookFontSize.H2, SettingsFontSize.Normal)), Book.Pages(heading)[0].lines[0].height);
     }
 
     [Fact]
@@ -99,6 +103,12 @@ public class LayoutTests {
         Assert.Equal(2, pages.Count);
         Assert.Equal("first", Book.Text(book, pages[0].lines[0]));
         Assert.Equal("second", Book.Text(book, pages[1].lines[0]));
+
+        // Self-closing tags read as closed ones.
+        var closed = "<book name=\"B\"><p>a</p><breakpage></breakpage><p>b</p><br></br><p>c</p><img src=\"tree\"></img><p>d</p></book>";
+        var shut = Book.Parse(closed.Replace("></breakpage>", "/>").Replace("></br>", "/>").Replace("></img>", "/>"));
+        Assert.Equal(Book.Parse(closed).text, shut.text);
+        Assert.Single(shut.imageMarks);
     }
 
     [Fact]

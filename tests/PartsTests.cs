@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Threading;
 using System.Xml.Serialization;
 using garlenia.Tools;
 using UnityEngine;
@@ -38,6 +40,17 @@ public class PartsTests {
         Assert.Equal(new[] { 1 }, ran);
         Engine.Frame();
         Assert.Equal(new[] { 1, 3 }, ran);
+
+        // Worker threads dispatch while the main thread runs the queue.
+        int done = 0;
+        var start = new Barrier(8);
+        var workers = Enumerable.Range(0, 8).Select(_ => new Thread(() => {
+            start.SignalAndWait();
+            for (int i = 0; i < 25000; i++) gcd.DispatchMainThread(() => done++);
+        })).ToList();
+        workers.ForEach(w => w.Start());
+        for (int f = 0; f < 300000 && (done < 200000 || workers.Any(w => w.IsAlive)); f++) Engine.Frame();
+        Assert.Equal(200000, done);
     }
 
     [Fact]
@@ -67,6 +80,11 @@ public class PartsTests {
         Assert.False(fresh.NightModeEnabled);
         Assert.Equal(SettingsFontSize.Normal, fresh.FontSize);
         Assert.True(File.Exists(Path.Combine(dir, "settings.xml")));
+        // A settings file already there is kept.
+        s.Save();
+        var file = File.ReadAllText(Path.Combine(dir, "settings.xml"));
+        Settings.DecodeSettings("");
+        Assert.Equal(file, File.ReadAllText(Path.Combine(dir, "settings.xml")));
     }
 
     [Fact]

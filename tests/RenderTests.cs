@@ -44,6 +44,10 @@ public class RenderTests {
         Assert.Equal(FontStyle.Normal, r.Unit(",").style);
         // The two parts of one word touch.
         Assert.Equal(r.Right(book, r.Unit("Hello")), r.Unit("world").x);
+        // A page that is not laid out yet draws nothing.
+        var late = Book.Parse("<book name=\"B\"><p>late</p></book>");
+        late.PagesProvider = new PageProvider();
+        Assert.Empty(Recorder.Render(late, true, 0).texts);
     }
 
     [Fact]

@@ -44,6 +44,13 @@ public class ScreenTests {
             Assert.Contains("page at", back);
             Assert.DoesNotContain(shown, back);
         }
+        // A screen opened over another replaces it, and back shows it once again.
+        Program.Command("tap 540 960");
+        Program.Command("click Settings");
+        Program.Command("click Shop");
+        var settings = Program.Command("back");
+        Assert.Single(settings.Split('\n'), l => l.StartsWith("text Title: Settings"));
+        Assert.DoesNotContain("text Title: Settings", Program.Command("back"));
         Program.Command("tap 100 960");
         File.Delete(Path.Combine(Application.persistentDataPath, "settings.xml"));
         Program.Command("back");
