@@ -36,7 +36,7 @@ public class BBook : CommonBehaviourWithEvents {
         bookBackGround.color = AppNightModeEnabled ? new Color(.25F, .25F, .25F) : Color.white;
     }
 
-    protected override void HandlerOrientationChange(DeviceOrientation prevOrientation) {
+    protected override void HandlerOrientationChange(DeviceOrientation orientation) {
         dirty = true;
         UpdatePage();
     }

@@ -171,9 +171,9 @@ public class BImageViewer : CommonBehaviour
             float deltaMagnitudeDiff = touchDeltaMag - prevTouchDeltaMag;
 
             // Relative change in finger distance; none while the previous distance is 0.
-            float temp = prevTouchDeltaMag > 0 ? (deltaMagnitudeDiff / prevTouchDeltaMag) : 0;
+            float amount = prevTouchDeltaMag > 0 ? (deltaMagnitudeDiff / prevTouchDeltaMag) : 0;
 
-            Scale(temp);
+            Scale(amount);
         }
     }
 }

@@ -100,10 +100,10 @@ public class BPage : CommonBehaviourWithEvents, IBookPageRenderer {
 
         switch (anim) {
             case BookPageAnimation.ToLeft:
-                StartCoroutine(fuckOff(Vector3.left));
+                StartCoroutine(SlideOff(Vector3.left));
                 break;
             case BookPageAnimation.ToRight:
-                StartCoroutine(fuckOff(Vector3.right));
+                StartCoroutine(SlideOff(Vector3.right));
                 break;
             default:
                 Clear();
@@ -116,7 +116,7 @@ public class BPage : CommonBehaviourWithEvents, IBookPageRenderer {
     /// Slides at 3500 units per second until the page passes off-screen, then returns it to the
     /// pool.
     /// </summary>
-    IEnumerator fuckOff(Vector3 dir) {
+    IEnumerator SlideOff(Vector3 dir) {
         bool check = true;
 
         var width = Screen.width - 2 * MarginPx;

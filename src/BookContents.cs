@@ -29,7 +29,7 @@ public class BookContents : CommonBehaviourWithEvents {
         }
     }
 
-    protected override void HandlerOrientationChange(DeviceOrientation prevOrientation) {
+    protected override void HandlerOrientationChange(DeviceOrientation orientation) {
         ShowContent();
     }
 
@@ -64,7 +64,7 @@ public class BookContents : CommonBehaviourWithEvents {
             _title.resizeTextMaxSize = 32;
         }
 
-        var ctrl = GetPagedToc();
+        var pagedToc = GetPagedToc();
         foreach (var itemCtrl in _listItemCtrl) {
             itemCtrl.OnClick -= ShowPage;
         }
@@ -78,8 +78,8 @@ public class BookContents : CommonBehaviourWithEvents {
         GameObject go;
         BookContentItemCtrl itemCtrl1;
         // Starts at 1, so toc[0] never gets a row.
-        for (int i = 1; i < ctrl.Count; i++) {
-            toc = ctrl[i];
+        for (int i = 1; i < pagedToc.Count; i++) {
+            toc = pagedToc[i];
             go = Instantiate(_bookContentItem);
             go.transform.SetParent(_rtContent.transform, false);
             itemCtrl1 = go.GetComponent<BookContentItemCtrl>();

@@ -134,7 +134,7 @@ public class BookData : IBookData
 
         tagHelperStack = new Stack<TagHelper>();
 
-        string imageText = string.Empty;
+        string elementText = string.Empty;
         while (reader.Read())
         {
             // Text nodes take the Name of the current node, which is empty, so text handling uses
@@ -192,7 +192,7 @@ public class BookData : IBookData
                 case XmlNodeType.EndElement:
                     // A captioned image is added from the Text branch; this handles img with no
                     // text.
-                    if (tagsStack.Peek() == "img" && string.IsNullOrEmpty(imageText))
+                    if (tagsStack.Peek() == "img" && string.IsNullOrEmpty(elementText))
                     {
                         // image without caption
                         BreakLine();
@@ -214,7 +214,7 @@ public class BookData : IBookData
                     trimStack.Pop();
                     CheckBlockFormat();
                     AddBottomMargin( tagName ); 
-                    imageText = string.Empty;
+                    elementText = string.Empty;
                     break;
                 case XmlNodeType.Text:
                     string name = tagsStack.Peek();
@@ -222,12 +222,12 @@ public class BookData : IBookData
                     {
                         BreakLine();
                     }
-                    // imageText holds any cleaned text, not only captions, and is reset at every
-                    // end tag.
-                    imageText = cleanText(reader.Value, headerStart);
+                    // elementText holds the cleaned text of any element, captions included, and is
+                    // reset at every end tag.
+                    elementText = cleanText(reader.Value, headerStart);
                     if (trimStack.Peek())
                     {
-                        imageText = imageText.TrimStart();
+                        elementText = elementText.TrimStart();
                         // After the first text of a block, later text keeps its leading spaces so
                         // inline runs stay spaced.
                         trimStack.Pop();
@@ -237,19 +237,19 @@ public class BookData : IBookData
                     {
                         // Headings need a TocEntry pushed by AddToc; sub assumes an enclosing
                         // heading already pushed one.
-                        tocStack.Peek().name = imageText;
+                        tocStack.Peek().name = elementText;
                     }
                     if (name == "sub")
                     {
-                        tocStack.Peek().subheader = imageText;
+                        tocStack.Peek().subheader = elementText;
                     }
                     if (name == "img")
                     {
-                        AddImage(attrImgSrc, imageText, tagHelperStack.Peek().marginTop);
+                        AddImage(attrImgSrc, elementText, tagHelperStack.Peek().marginTop);
                     }
-                    if (!string.IsNullOrEmpty( imageText ))
+                    if (!string.IsNullOrEmpty( elementText ))
                     {
-                        AddText( imageText );
+                        AddText( elementText );
                     }
                     break;
             }
@@ -458,10 +458,10 @@ public class BookData : IBookData
         helper.breakLine = false;
         // Spacing before a new line is the larger of the pending top and bottom margins; zero adds
         // no mark.
-        float mrz = Mathf.Max(_marginTop, _marginBottom);
-        if (mrz > 0)
+        float margin = Mathf.Max(_marginTop, _marginBottom);
+        if (margin > 0)
         {
-            spaceMarks.Add(sb.Length, mrz);
+            spaceMarks.Add(sb.Length, margin);
         }
         helper.marginTop = _marginTop;
         _marginTop = 0;

@@ -11,7 +11,7 @@ public class CommonBehaviourWithEvents : CommonBehaviour {
     protected virtual void HandlerNightModeChanged() {
     }
 
-    protected virtual void HandlerOrientationChange(DeviceOrientation prevOrientation) {
+    protected virtual void HandlerOrientationChange(DeviceOrientation orientation) {
     }
 
     private void OnEnable() {

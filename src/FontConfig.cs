@@ -22,7 +22,7 @@ public class FontConfig : ScriptableObject, IFontConfig {
     public const char Chinese = '瓦';
     public const int ChineseRangeStart = 0x4E00;
 
-    ShitTree tree = new ShitTree();
+    CharTree tree = new CharTree();
     public Stopwatch sw = new Stopwatch();
 
     /// <summary>
@@ -62,9 +62,9 @@ public class FontConfig : ScriptableObject, IFontConfig {
             foreach (var fs in fontSizeConfig) {
                 // Converts configured size through screen dpi; example: size 110.5 at 326 dpi
                 // gives 326 for Large and 261 otherwise.
-                var sss = sfs == SettingsFontSize.Large ? Mathf.RoundToInt(1.0f * fs.size / 110.5F * dpi) : Mathf.RoundToInt(1.0F * fs.size / 110.5F * dpi / 1.25F);
+                var fontSize = sfs == SettingsFontSize.Large ? Mathf.RoundToInt(1.0f * fs.size / 110.5F * dpi) : Mathf.RoundToInt(1.0F * fs.size / 110.5F * dpi / 1.25F);
                 // Duplicate names in fontSizeConfig make Add throw ArgumentException.
-                fontSizes[sfs].Add(fs.name, sss);
+                fontSizes[sfs].Add(fs.name, fontSize);
             }
         }
 

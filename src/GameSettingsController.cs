@@ -20,7 +20,7 @@ public class GameSettingsController : CommonBehaviourWithEvents {
     protected override void HandlerNightModeChanged() {
     }
 
-    protected override void HandlerOrientationChange(DeviceOrientation prevOrientation) {
+    protected override void HandlerOrientationChange(DeviceOrientation orientation) {
         transform.localScale = IsPortrait ? Vector3.one : new Vector3(1.3f, 1.3f, 1);
     }
 

@@ -9,9 +9,9 @@ public class LineUnit
     public BlockFormat fmt;
     public string txt;
 
-    public LineUnit(int wordNum, int offset, BlockFormat fmt, string txt)
+    public LineUnit(int wordIndex, int offset, BlockFormat fmt, string txt)
     {
-        this.wordIndex = wordNum;
+        this.wordIndex = wordIndex;
         this.offset = offset;
         this.fmt = fmt;
         this.txt = txt;

@@ -41,7 +41,7 @@ public class Loader : MonoBehaviour
 
 	Dictionary<string, ImageConfigItem> ImagesConfigItems => imagesConfig.items;
 
-    Thread tread;
+    Thread thread;
 
     private void Start()
     {
@@ -100,12 +100,11 @@ public class Loader : MonoBehaviour
 	    {
 		    if (xmlReader.NodeType == XmlNodeType.Text)
 		    {
-			    var e = xmlReader.Value;
+			    var text = xmlReader.Value;
 
-				for (var i = 0; i < e.Length; i++)
+				for (var i = 0; i < text.Length; i++)
 			    {
-				    var c = e[i];
-					fontConfig.FeedChar(c);
+					fontConfig.FeedChar(text[i]);
 				}
 		    }
 	    }
@@ -183,12 +182,12 @@ public class Loader : MonoBehaviour
 	    var marginPx = Mathf.RoundToInt(Mathf.Min(screenHeight, screenWidth) * 0.08f);
 	    // Pagination runs off the main thread so the splash keeps animating; the coroutine polls
 	    // done each frame.
-	    tread = new Thread(() =>
+	    thread = new Thread(() =>
 	    {
 		    CalculateTask<TLiner>(hash, s, screenWidth, screenHeight, marginPx);
 		    done = true;
 	    });
-		tread.Start();
+		thread.Start();
 
 		while (!done)
 	    {

@@ -16,7 +16,7 @@ public class Magnifier : CommonBehaviourWithEvents {
     protected override void HandlerFontSizeChanged() {
     }
 
-    protected override void HandlerOrientationChange(DeviceOrientation prevOrientation) {
+    protected override void HandlerOrientationChange(DeviceOrientation orientation) {
     }
 
     /// <summary>

@@ -192,35 +192,35 @@ public class ScreenManager : MonoBehaviour
             Input.deviceOrientation != DeviceOrientation.LandscapeRight;
         while (true)
         {
-            bool tmp = false;
+            bool portrait = false;
             switch (Input.deviceOrientation)
             {
                 case DeviceOrientation.LandscapeLeft:
                     Screen.orientation = ScreenOrientation.LandscapeLeft;
-                    tmp = false;
+                    portrait = false;
                     break;
                 case DeviceOrientation.LandscapeRight:
                     Screen.orientation = ScreenOrientation.LandscapeRight;
-                    tmp = false;
+                    portrait = false;
                     break;
                 case DeviceOrientation.Portrait:
                     Screen.orientation = ScreenOrientation.Portrait;
-                    tmp = true;
+                    portrait = true;
                     break;
                 case DeviceOrientation.PortraitUpsideDown:
                     Screen.orientation = ScreenOrientation.PortraitUpsideDown;
-                    tmp = true;
+                    portrait = true;
                     break;
                 default:
                     // Flat or unknown readings keep the current state and raise no event.
-                    tmp = IsPortrait;
+                    portrait = IsPortrait;
                     yield return null;
                     break;
             }
-            if (tmp != IsPortrait)
+            if (portrait != IsPortrait)
             {
                 Debug.Log($"IsPortrait: {IsPortrait}");
-                IsPortrait = tmp;
+                IsPortrait = portrait;
                 OnOrientationChange(Input.deviceOrientation);
                 // Short pause after a change so rapid sensor flips do not fire the event
                 // repeatedly.

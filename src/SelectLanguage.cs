@@ -16,7 +16,7 @@ public class SelectLanguage : CommonBehaviourWithEvents {
     protected override void HandlerNightModeChanged() {
     }
 
-    protected override void HandlerOrientationChange(DeviceOrientation prevOrientation) {
+    protected override void HandlerOrientationChange(DeviceOrientation orientation) {
         // Landscape scales the dialog by 1.3 on x and y.
         transform.localScale = IsPortrait ? Vector3.one : new Vector3(1.3f, 1.3f, 1);
     }

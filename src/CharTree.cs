@@ -6,12 +6,12 @@ using UnityEngine;
 /// Unbalanced binary search tree keyed by char, also keeping insertion lists used to drive font
 /// measuring.
 /// </summary>
-class ShitTree {
+class CharTree {
     public List<Node> allNodes = new List<Node>();
     public string allChars = string.Empty;
     Node root = null;
 
-    public ShitTree() {
+    public CharTree() {
 
     }
 
