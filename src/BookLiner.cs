@@ -214,8 +214,8 @@ public class BookLiner: IBookLiner
 
 
     /// <summary>
-    /// Control characters in the text are: 7 for a format change, 11 for an image, '\t' for an
-    /// indent and 12 for a page break. The last line is always yielded, even when it is empty.
+    /// Control characters in the text are: '\a' for a format change, '\v' for an image, '\t' for
+    /// an indent and '\f' for a page break. The last line is always yielded, even when it is empty.
     /// </summary>
     public virtual IEnumerable<LineOfText> GetLines()
     {
@@ -230,11 +230,11 @@ public class BookLiner: IBookLiner
         {
             currentChar = book.text[currentCharPos];
             // The mark is not measured, so it takes up no width.
-            if (currentChar == 7)
+            if (currentChar == '\a')
             {
                 ChangeFormat();
             }
-            else if (currentChar == 11)
+            else if (currentChar == '\v')
             {
                 AddSpaceForImage();
             }
@@ -242,14 +242,14 @@ public class BookLiner: IBookLiner
             {
                 currentLineFreeSpace -= indentSize;
             }
-            else if (currentChar == 12)
+            else if (currentChar == '\f')
             {
                 // Only flags the line; the pager starts the new page when it sees the flag.
                 currentLine.newPage = true;
                 ResetLine();
                 unit.Reset(currentCharPos + 1);
             }
-            else if (currentChar >= 0x4E00)
+            else if (currentChar >= FontConfig.ChineseRangeStart)
             {
                 foreach (var l in ProcessChineseRange())
                 {
@@ -434,7 +434,7 @@ public class BookLiner: IBookLiner
 
     private void AddSpaceForImage()
     {
-       // Each 11 character must have an entry in imageMarks at the same position, or the lookup
+       // Each '\v' character must have an entry in imageMarks at the same position, or the lookup
        // throws.
        var data = book.imageMarks[currentCharPos];
         int w, h, usedH;

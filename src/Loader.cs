@@ -110,11 +110,11 @@ public class Loader : MonoBehaviour
 	    }
 	    // Dash, space, hyphen and no-break space are fed even when the text lacks them, since
 	    // layout may insert them.
-	    fontConfig.FeedChar('—');
-	    fontConfig.FeedChar('–');
+	    fontConfig.FeedChar(BookData.MDASH);
+	    fontConfig.FeedChar(BookData.NDASH);
 	    fontConfig.FeedChar(' ');
 	    fontConfig.FeedChar('-');
-		fontConfig.FeedChar('\u00A0');
+		fontConfig.FeedChar(BookData.NBSP);
 		// Rewind so ConvertXmlToBookData can read the same stream from the start.
 		s.Seek(0, SeekOrigin.Begin);
 
@@ -179,7 +179,7 @@ public class Loader : MonoBehaviour
 	    var screenWidth = Mathf.Min(Screen.width, Screen.height);
 	    var screenHeight = Mathf.Max(Screen.width, Screen.height);
 	    // Margin is 8% of the short side, e.g. 1080x1920 gives 86 px.
-	    var marginPx = Mathf.RoundToInt(Mathf.Min(screenHeight, screenWidth) * 0.08f);
+	    var marginPx = Mathf.RoundToInt(Mathf.Min(screenHeight, screenWidth) * BBook.margin);
 	    // Pagination runs off the main thread so the splash keeps animating; the coroutine polls
 	    // done each frame.
 	    thread = new Thread(() =>

@@ -78,7 +78,7 @@ public class PageRenderer
             thisChar = rawText [charPos];
 
 
-            if (thisChar == 11) {
+            if (thisChar == '\v') {
 
                 var imageData = bookData.imageMarks[charGlobalPos];
                 int width, height, usedH;
@@ -98,7 +98,7 @@ public class PageRenderer
             else if (thisChar == '\t') {
                 xo += 5 * bookData.fc.Measure(sfs, ' ', BookFontSize.Normal, FontStyle.Normal);
             }
-            else if(thisChar == 7) {
+            else if(thisChar == '\a') {
                 // The text collected before the mark is emitted and measured in its own format,
                 // then the format and its space width change, as in BookLiner.ChangeFormat.
                 if (sb.Length > 0) {
@@ -119,7 +119,7 @@ public class PageRenderer
                 xo += spaceSize;
                 wordIndex++;
             }
-            else if (thisChar >= 0x4E00)
+            else if (thisChar >= FontConfig.ChineseRangeStart)
             {
                 if (sb.Length > 0)
                 {
