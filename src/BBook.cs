@@ -86,13 +86,11 @@ public class BBook : CommonBehaviourWithEvents {
             // Widens the outgoing pages' mask and background so the sliding page stays covered
             // during the right-turn animation.
             if (anim == BookPageAnimation.ToRight) {
-                RectTransform rtMask;
-                rtMask = (RectTransform)leftPage.mask.transform;
+                RectTransform rtMask = (RectTransform)leftPage.mask.transform;
                 rtMask.anchorMax = new Vector2(1.11F, rtMask.anchorMax.y);
                 rtMask.offsetMax = Vector2.zero;
 
-                RectTransform rtBackground;
-                rtBackground = (RectTransform)leftPage.background.transform;
+                RectTransform rtBackground = (RectTransform)leftPage.background.transform;
                 rtBackground.anchorMax = new Vector2(1.50F, rtBackground.anchorMax.y);
                 rtBackground.offsetMax = Vector2.zero;
             }
@@ -100,8 +98,7 @@ public class BBook : CommonBehaviourWithEvents {
         }
         if (rightPage != null) {
             if (anim == BookPageAnimation.ToRight) {
-                RectTransform rt;
-                rt = (RectTransform)rightPage.mask.transform;
+                RectTransform rt = (RectTransform)rightPage.mask.transform;
                 rt.anchorMin = new Vector2(-.5F, rt.anchorMin.y);
                 rt.offsetMin = Vector2.zero;
             }

@@ -110,7 +110,7 @@ public class BImageViewer : CommonBehaviour
         image.sprite = sprite;
 
         // The magnifier is parented under the image so it scales and scrolls with it.
-        GameObject m = Instantiate(magnifierPrefab) as GameObject;
+        GameObject m = Instantiate(magnifierPrefab);
         m.transform.SetParent(image.gameObject.transform, false);
 
         resize();

@@ -224,8 +224,7 @@ public class BPage : CommonBehaviourWithEvents, IBookPageRenderer {
         RectTransform imgRect = o.GetComponent<RectTransform>();
         imgRect.sizeDelta = new Vector2(w, h);
         var y = -offsetY - space;
-        Vector2 pos = new Vector2(imgRect.anchoredPosition.x, y);
-        imgRect.anchoredPosition = pos;
+        imgRect.anchoredPosition = new Vector2(imgRect.anchoredPosition.x, y);
 
         if (bi.config.magnifier) {
             GameObject magnifier = Instantiate(magnifierPrefab);

@@ -19,13 +19,11 @@ public class BookContents : CommonBehaviourWithEvents {
 
     protected override void HandlerNightModeChanged() {
         if (AppNightModeEnabled) {
-            Color c = new Color(0.25f, 0.25f, 0.25f, 1);
-            _background.color = c;
+            _background.color = new Color(0.25f, 0.25f, 0.25f, 1);
             _title.color = Color.white;
         } else {
-            Color c = new Color(0.195f, 0.195f, 0.195f, 1f);
             _background.color = Color.white;
-            _title.color = c;
+            _title.color = new Color(0.195f, 0.195f, 0.195f, 1f);
         }
     }
 

@@ -23,7 +23,7 @@ public struct BlockFormat
         get
         {
             return new BlockFormat()
-            { size = BookFontSize.Normal, style = FontStyle.Normal, alignment = BookLineAlignment.Left }; ;
+            { size = BookFontSize.Normal, style = FontStyle.Normal, alignment = BookLineAlignment.Left };
         }
     }
 
@@ -127,8 +127,7 @@ public class BookData : IBookData
         trimStack = new Stack<bool>();
 
         string headerStart = string.Empty;
-        var sb = new StringBuilder();
-        this.sb = sb;
+        sb = new StringBuilder();
 
         tagsStack = new Stack<string>();
 
@@ -255,7 +254,6 @@ public class BookData : IBookData
             }
         }
 
-        AllBookChars = string.Empty;
         // Comma-joined list of every distinct character seen in the book.
         AllBookChars = string.Join(",", _chars.Select(x => x.ToString()).ToArray());
 

@@ -52,18 +52,14 @@ public class BookLiner: IBookLiner
     static BookLiner() {
         
         
-        char pl;
         const string s_pl = "!%),.:;?]}¢°·’\"†‡›℃∶、。〃〆〕〗〞﹚﹜！＂％＇），．：；？！］｝～";
         for (int i = 0; i < s_pl.Length; i++) {
-            pl = s_pl[i];
-            chineseNotPermittedAtLineStart.Add(pl);
+            chineseNotPermittedAtLineStart.Add(s_pl[i]);
         }
 
-        char pr;
         const string s_pr = "$(£¥·‘\"〈《「『【〔〖〝﹙﹛＄（．［｛￡￥";
         for (int i = 0; i < s_pr.Length; i++) {
-            pr = s_pr[i];
-            chineseNotPermittedAtLineEnd.Add(pr);
+            chineseNotPermittedAtLineEnd.Add(s_pr[i]);
         }
     }
     public BookLiner()
@@ -121,16 +117,14 @@ public class BookLiner: IBookLiner
                 // at a 40 px line height adds 20 px.
                 if (book.spaceMarks.TryGetValue(currentCharPos, out spaceMarkValue))
                 {
+                    var overridedFontSize = fc.overridedFontSize(fmt, sfs);
+                    var fs = fc.GetFontSize(fmt.size, overridedFontSize);
+                    var unitHeight = fc.GetLineHeight(fs);
+                    currentLine.height += Mathf.RoundToInt(spaceMarkValue * unitHeight);
+                    // Capped so that the page can still accept the line.
+                    if (currentLine.height > pageHeight)
                     {
-                        var overridedFontSize = fc.overridedFontSize(fmt, sfs);
-                        var fs = fc.GetFontSize(fmt.size, overridedFontSize);
-                        var unitHeight = fc.GetLineHeight(fs);
-                        currentLine.height += Mathf.RoundToInt(spaceMarkValue * unitHeight);
-                        // Capped so that the page can still accept the line.
-                        if (currentLine.height > pageHeight)
-                        {
-                            currentLine.height = pageHeight;
-                        }
+                        currentLine.height = pageHeight;
                     }
                 }
 

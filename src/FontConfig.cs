@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using System.Linq;
 using System.Diagnostics;
 
 /// <summary>
@@ -26,14 +25,11 @@ public class FontConfig : ScriptableObject, IFontConfig {
     public Stopwatch sw = new Stopwatch();
 
     /// <summary>
-    /// Example: 20pt gives 0.75 * (20 + 24) = 33, floored rather than rounded up despite the local
-    /// name.
+    /// Example: 20pt gives 0.75 * (20 + 24) = 33, floored.
     /// </summary>
     public int GetLineHeight(int fontPtSize) {
         float lineHeightInPx = 0.75F * (fontPtSize + fontPtSize * 1.2F);
-        int lineHeightInPxRoundedUp = Mathf.FloorToInt(lineHeightInPx);
-
-        return lineHeightInPxRoundedUp;
+        return Mathf.FloorToInt(lineHeightInPx);
     }
 
     /// <summary>
@@ -57,12 +53,12 @@ public class FontConfig : ScriptableObject, IFontConfig {
         float dpi = Screen.dpi;
 
         fontSizes = new Dictionary<SettingsFontSize, Dictionary<BookFontSize, int>>();
-        foreach (SettingsFontSize sfs in System.Enum.GetValues(typeof(SettingsFontSize)).Cast<SettingsFontSize>()) {
+        foreach (SettingsFontSize sfs in System.Enum.GetValues(typeof(SettingsFontSize))) {
             fontSizes.Add(sfs, new Dictionary<BookFontSize, int>());
             foreach (var fs in fontSizeConfig) {
                 // Converts configured size through screen dpi; example: size 110.5 at 326 dpi
                 // gives 326 for Large and 261 otherwise.
-                var fontSize = sfs == SettingsFontSize.Large ? Mathf.RoundToInt(1.0f * fs.size / 110.5F * dpi) : Mathf.RoundToInt(1.0F * fs.size / 110.5F * dpi / 1.25F);
+                var fontSize = sfs == SettingsFontSize.Large ? Mathf.RoundToInt(fs.size / 110.5F * dpi) : Mathf.RoundToInt(fs.size / 110.5F * dpi / 1.25F);
                 // Duplicate names in fontSizeConfig make Add throw ArgumentException.
                 fontSizes[sfs].Add(fs.name, fontSize);
             }
@@ -76,7 +72,7 @@ public class FontConfig : ScriptableObject, IFontConfig {
         while (left < total) {
             string s = tree.allChars.Substring(left, left + step > total ? total - left : step);
 
-            foreach (SettingsFontSize sfs in System.Enum.GetValues(typeof(SettingsFontSize)).Cast<SettingsFontSize>()) {
+            foreach (SettingsFontSize sfs in System.Enum.GetValues(typeof(SettingsFontSize))) {
                 foreach (var fs in fontSizeConfig) {
                     var fontSize = fontSizes[sfs][fs.name];
 

@@ -143,8 +143,7 @@ public class ScreenManager : MonoBehaviour
 		// Drops the current screen; if only None remains the app quits, otherwise the screen below
 		// is shown again.
 		screensStack.Pop();
-		var exit = currentScreen == AppScreen.None;
-		if (exit)
+		if (currentScreen == AppScreen.None)
 	    {
 		    Application.Quit();
 	    }

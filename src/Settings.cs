@@ -48,8 +48,7 @@ public class Settings
                         var Xs = new XmlSerializer(typeof(Settings));
                         // DTD processing is prohibited, so a settings file cannot pull in external
                         // entities.
-                        Settings temp = (Settings)Xs.Deserialize(XmlReader.Create(Sr, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit }));
-                        return temp;
+                        return (Settings)Xs.Deserialize(XmlReader.Create(Sr, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit }));
                     }
                     catch (Exception e)
                     {
